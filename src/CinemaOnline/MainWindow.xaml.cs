@@ -28,6 +28,7 @@ namespace CinemaOnline
             Loaded += MainWindow_Loaded;
             this.KeyDown += Window_KeyDown;
             CheckUpdate();
+            CreateShortcut();
         }
 
         private async void MainWindow_Loaded(object sender, RoutedEventArgs e)

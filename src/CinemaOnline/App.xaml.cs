@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace CinemaOnline
+{
+    public partial class App : Application
+    {
+    }
+}
