@@ -50,10 +50,16 @@ namespace CinemaOnline
             popupTimer.Interval = TimeSpan.FromMilliseconds(700);
             popupTimer.Tick += PopupTimer_Tick;
 
-            using (WebClient client = new WebClient())
+            try
             {
-                string content = client.DownloadString("https://app-site.example/App/Settings/Browser.txt");
-                browserLinks = content.Split(new[] {'\n','\r'},StringSplitOptions.RemoveEmptyEntries);
+                using (WebClient client = new WebClient())
+                {
+                    string content = await client.DownloadStringTaskAsync("https://app-site.example/App/Settings/Browser.txt");
+                    browserLinks = content.Split(new[] {'\n','\r'},StringSplitOptions.RemoveEmptyEntries);
+                }
+            }
+            catch
+            {
             }
 
             web.CoreWebView2.Settings.UserAgent = "CinemaOnlineAppDesktop/1.0 (Windows)";
@@ -218,7 +224,7 @@ namespace CinemaOnline
 
         private void Window_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.F1)
+            if (e.Key == System.Windows.Input.Key.F1 && web.Source != null)
             {
                 string path = new Uri(web.Source.ToString()).AbsolutePath.ToLower();
 

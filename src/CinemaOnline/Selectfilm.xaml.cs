@@ -22,10 +22,17 @@ namespace CinemaOnline
 
             this.Loaded += Selectfilm_Loaded;
 
-            using (WebClient client = new WebClient())
+            try
             {
-                string content = client.DownloadString("https://settings-host.example/App/Settings/Browser.txt");
-                browserLinks = content.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+                using (WebClient client = new WebClient())
+                {
+                    string content = client.DownloadString("https://settings-host.example/App/Settings/Browser.txt");
+                    browserLinks = content.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+                }
+            }
+            catch
+            {
+                browserLinks = new string[0];
             }
         }
 
@@ -142,11 +149,12 @@ namespace CinemaOnline
                 return;
             }
 
-            if (isProcessingDownload)
+            if (isProcessingDownload && !e.IsSuccess)
             {
                 return;
             }
 
+            isProcessingDownload = false;
             LoadingPanel.Visibility = Visibility.Hidden;
 
             try
