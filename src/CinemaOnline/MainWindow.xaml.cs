@@ -1,6 +1,3 @@
-using Microsoft;
-using Microsoft.CSharp;
-using Microsoft.Win32;
 using Microsoft.Web.WebView2.Core;
 using System;
 using System.Diagnostics;
@@ -151,8 +148,8 @@ namespace CinemaOnline
 
         private void CreateShortcut()
         {
-            string shortcutPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory),"CinemaOnline.lnk");
-            if (System.IO.File.Exists(shortcutPath))
+            string shortcutPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory),"CinemaOnline.lnk");
+            if (File.Exists(shortcutPath))
                 return;
 
             dynamic shell = Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
@@ -222,9 +219,9 @@ namespace CinemaOnline
         }
 
 
-        private void Window_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void Window_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.F1 && web.Source != null)
+            if (e.Key == Key.F1 && web.Source != null)
             {
                 string path = new Uri(web.Source.ToString()).AbsolutePath.ToLower();
 
