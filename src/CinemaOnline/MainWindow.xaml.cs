@@ -191,7 +191,7 @@ namespace CinemaOnline
             if (path.EndsWith("/room.php")) { ResizeMode = ResizeMode.CanResize; WindowState = WindowState.Maximized; }
             else if (path.EndsWith("/joinroom.php")) { WindowState = WindowState.Normal; Width = SystemParameters.PrimaryScreenWidth * 0.80; Height = Width * 0.56; }
             else if (path.EndsWith("/loadingroom.php")) { WindowState = WindowState.Normal; Width = SystemParameters.PrimaryScreenWidth * 0.80; Height = Width * 0.56; }
-            else { WindowState = WindowState.Normal; double h = SystemParameters.PrimaryScreenHeight * 0.7; double r = 0.5; Height = h; Width = h * r; }
+            else { WindowState = WindowState.Normal; double h = SystemParameters.PrimaryScreenHeight * 0.7; Height = h; Width = h * 0.5; }
             
 
             web.Visibility = Visibility.Visible;
