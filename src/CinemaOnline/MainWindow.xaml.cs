@@ -23,7 +23,6 @@ namespace CinemaOnline
         {
             InitializeComponent();
             Loaded += MainWindow_Loaded;
-            this.KeyDown += Window_KeyDown;
             CheckUpdate();
             CreateShortcut();
         }
